@@ -1,0 +1,32 @@
+using Microsoft.Xna.Framework;
+
+namespace PixelatedHoverboardShooter
+{
+    public class RocketEnemy
+    {
+        public const float Width = 128;
+        public const float Height = 64;
+
+        public Vector2 Position;
+        public Explosion Explosion;
+
+        /// <summary>
+        /// Only the last X and Y assignments take effect. The corner is Position, truncated to int,
+        /// and the rectangle is 128 by 64.
+        /// </summary>
+        public Rectangle CollisionRect
+        {
+            get
+            {
+                Rectangle ret = new Rectangle();
+                ret.X = (int)(Position.X - (Height));
+                ret.Y = (int)(Position.Y + (Height));
+                ret.X = (int)(Position.X);
+                ret.Y = (int)(Position.Y);
+                ret.Width = (int)Width;
+                ret.Height = (int)Height;
+                return ret;
+            }
+        }
+    }
+}

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using IxsaTix.GameMode;
+using static IxsaTix.GameMode;
 
 namespace PixelatedHoverboardShooter
 {

@@ -84,7 +84,7 @@ namespace IxsaTix
         /// Helper for checking if a key was newly pressed during this update. The
         /// controllingPlayer parameter specifies which player to read input for.
         /// </summary>
-        public bool IsNewKeyPress(Keys key, PlayerIndex? controllingPlayer)
+        public bool IsNewKeyPress(Keys key, PlayerIndex? controllingPlayer = null)
         {
             PlayerIndex playerIndex;
 
@@ -118,7 +118,7 @@ namespace IxsaTix
         /// <summary>
         /// Unlike IsNewKeyPress this is true on every update the key is held.
         /// </summary>
-        public bool IsKeyDown(Keys key, PlayerIndex? controllingPlayer)
+        public bool IsKeyDown(Keys key, PlayerIndex? controllingPlayer = null)
         {
             if (controllingPlayer.HasValue)
             {
@@ -138,7 +138,7 @@ namespace IxsaTix
         /// Helper for checking if a button was newly pressed during this update.
         /// The controllingPlayer parameter specifies which player to read input for.
         /// </summary>
-        public bool IsNewButtonPress(Buttons button, PlayerIndex? controllingPlayer)
+        public bool IsNewButtonPress(Buttons button, PlayerIndex? controllingPlayer = null)
         {
             PlayerIndex playerIndex;
 
@@ -174,7 +174,7 @@ namespace IxsaTix
         /// <summary>
         /// True on every update while the button is held, not just the first.
         /// </summary>
-        public bool IsButtonDown(Buttons button, PlayerIndex? controllingPlayer)
+        public bool IsButtonDown(Buttons button, PlayerIndex? controllingPlayer = null)
         {
             if (controllingPlayer.HasValue)
             {
@@ -207,7 +207,7 @@ namespace IxsaTix
         /// <summary>
         /// Same inputs as the overload above, for callers that do not need the pressing player.
         /// </summary>
-        public bool IsMenuSelect(PlayerIndex? controllingPlayer)
+        public bool IsMenuSelect(PlayerIndex? controllingPlayer = null)
         {
             return IsNewKeyPress(Keys.Space, controllingPlayer) ||
                 IsNewKeyPress(Keys.Enter, controllingPlayer) ||
@@ -228,7 +228,7 @@ namespace IxsaTix
                 IsNewButtonPress(Buttons.B, controllingPlayer, out playerIndex) ||
                 IsNewButtonPress(Buttons.Back, controllingPlayer, out playerIndex);
         }
-        public bool IsMenuCancel(PlayerIndex? controllingPlayer)
+        public bool IsMenuCancel(PlayerIndex? controllingPlayer = null)
         {
             return IsNewKeyPress(Keys.Escape, controllingPlayer) ||
                 IsNewButtonPress(Buttons.B, controllingPlayer) ||
@@ -248,7 +248,7 @@ namespace IxsaTix
                 IsNewButtonPress(Buttons.DPadLeft, controllingPlayer, out playerIndex) ||
                 IsNewButtonPress(Buttons.LeftThumbstickLeft, controllingPlayer, out playerIndex);
         }
-        public bool IsMenuLeft(PlayerIndex? controllingPlayer)
+        public bool IsMenuLeft(PlayerIndex? controllingPlayer = null)
         {
             return IsNewKeyPress(Keys.Left, controllingPlayer) ||
                 IsNewButtonPress(Buttons.DPadLeft, controllingPlayer) ||
@@ -266,7 +266,7 @@ namespace IxsaTix
                 IsNewButtonPress(Buttons.DPadRight, controllingPlayer, out playerIndex) ||
                 IsNewButtonPress(Buttons.LeftThumbstickRight, controllingPlayer, out playerIndex);
         }
-        public bool IsMenuRight(PlayerIndex? controllingPlayer)
+        public bool IsMenuRight(PlayerIndex? controllingPlayer = null)
         {
             return IsNewKeyPress(Keys.Right, controllingPlayer) ||
                 IsNewButtonPress(Buttons.DPadRight, controllingPlayer) ||
@@ -278,7 +278,7 @@ namespace IxsaTix
         /// The controllingPlayer parameter specifies which player to read input for.
         /// If this is null, it will accept input from any player.
         /// </summary>
-        public bool IsMenuUp(PlayerIndex? controllingPlayer)
+        public bool IsMenuUp(PlayerIndex? controllingPlayer = null)
         {
             PlayerIndex playerIndex;
 
@@ -293,7 +293,7 @@ namespace IxsaTix
         /// The controllingPlayer parameter specifies which player to read input for.
         /// If this is null, it will accept input from any player.
         /// </summary>
-        public bool IsMenuDown(PlayerIndex? controllingPlayer)
+        public bool IsMenuDown(PlayerIndex? controllingPlayer = null)
         {
             PlayerIndex playerIndex;
 

@@ -31,11 +31,11 @@ namespace PixelatedHoverboardShooter
 
         /// <summary>
         /// Gameplay is drawn into an off-screen target and then copied to the back buffer through
-        /// the pixelate effect; the title screen skips this and draws straight to the screen.
+        /// the pixelate effect; the loading and title screens skip this and draw straight to the screen.
         /// </summary>
         protected override void Draw(GameTime gameTime)
         {
-            if (!(GameModeManager.TopMenu() is TitleScreen))
+            if (!(GameModeManager.TopMenu() is TitleScreen || GameModeManager.TopMenu() is LoadingScreen))
             {
                 GraphicsDevice.SetRenderTarget(renderTarget);
                 base.Draw(gameTime);

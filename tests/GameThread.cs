@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using IxsaTix;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Runs one game on a thread of its own, a frame at a time, as its window's GL context needs.
+    /// Keys reach it through MonoGame's own keyboard state, so InputState reads them as a player's.
+    /// </summary>
+    static class UiThread
+    {
+        // MonoGame takes the first thread that touches it as its UI thread, so every game in this
+        // process runs on this one.
+        public static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+
+        static UiThread()
+        {
+            new Thread(() => { foreach (var action in Work.GetConsumingEnumerable()) action(); }) { IsBackground = true }.Start();
+        }
+    }
+
+    public class GameThread<TGame> : IDisposable where TGame : Game
+    {
+        public TGame Game;
+
+        public GameThread(Func<TGame> create)
+        {
+            Run(() =>
+            {
+                Game = create();
+                Game.RunOneFrame();
+                // Under Xvfb no window manager gives the window focus; menus read input only while
+                // the game is active.
+                object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+                platform.GetType().GetProperty("IsActive").SetValue(platform, true);
+                Frames(1);
+                for (int i = 0; i < 500 && GameModeManager.TopMenu() is LoadingScreen; i++)
+                    Frames(1);
+            });
+        }
+
+        public void Run(Action action)
+        {
+            ExceptionDispatchInfo failure = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                UiThread.Work.Add(() =>
+                {
+                    try { action(); }
+                    catch (Exception e) { failure = ExceptionDispatchInfo.Capture(e); }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            failure?.Throw();
+        }
+
+        /// <summary>Runs n frames with these keys held (game thread only).</summary>
+        public void Frames(int n, params Keys[] held)
+        {
+            typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new List<Keys>(held) });
+            for (int i = 0; i < n; i++)
+            {
+                // The platform's run loop hands the loading thread's graphics work to this thread.
+                typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                Game.RunOneFrame();
+            }
+        }
+
+        /// <summary>A key pressed for one frame and released on the next (game thread only).</summary>
+        public void Press(Keys key)
+        {
+            Frames(1, key);
+            Frames(1);
+        }
+
+        public void Dispose()
+        {
+            Run(() => Game.Dispose());
+        }
+    }
+}

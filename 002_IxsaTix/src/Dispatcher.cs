@@ -33,16 +33,14 @@ namespace IxsaTix {
 			entry.TimeLeft = delaySeconds * 1000.0f;
 
 			// Keeps the list sorted by time left; FindIndex returns -1 when no entry waits longer,
-			// and Max turns that into 0, so such an entry goes to the front, not the end.
-			int insertPoint = Math.Max( 0, m_events.FindIndex( (ActionEntry a) => { return a.TimeLeft > delaySeconds * 1000.0f; } ) );
+			// and such an entry goes to the end.
+			int insertPoint = m_events.FindIndex( (ActionEntry a) => { return a.TimeLeft > delaySeconds * 1000.0f; } );
 
-			m_events.Insert( insertPoint, entry );
+			m_events.Insert( insertPoint < 0 ? m_events.Count : insertPoint, entry );
 		}
 
 		public override void Update( GameTime gameTime ) {
-			// Milliseconds is only the millisecond part of the elapsed time, so a frame of 1.25 s
-			// subtracts 250, not 1250.
-			int elapsedMilliseconds = gameTime.ElapsedGameTime.Milliseconds;
+			float elapsedMilliseconds = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
 
 			for( int i = 0; i < m_events.Count; i++ ) {
 				ActionEntry action = m_events[i];

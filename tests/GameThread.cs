@@ -32,6 +32,7 @@ namespace Tests
     public class GameThread<TGame> : IDisposable where TGame : Game
     {
         public TGame Game;
+        public GameMode FirstScreen;
 
         public GameThread(Func<TGame> create)
         {
@@ -39,6 +40,7 @@ namespace Tests
             {
                 Game = create();
                 Game.RunOneFrame();
+                FirstScreen = GameModeManager.TopMenu();
                 // Under Xvfb no window manager gives the window focus; menus read input only while
                 // the game is active.
                 object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
@@ -75,6 +77,15 @@ namespace Tests
                 typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
                 Game.RunOneFrame();
             }
+        }
+
+        /// <summary>What the last frame put on the screen, row by row (game thread only).</summary>
+        public Color[] Pixels()
+        {
+            var pp = Game.GraphicsDevice.PresentationParameters;
+            var pixels = new Color[pp.BackBufferWidth * pp.BackBufferHeight];
+            Game.GraphicsDevice.GetBackBufferData(pixels);
+            return pixels;
         }
 
         /// <summary>A key pressed for one frame and released on the next (game thread only).</summary>

@@ -14,9 +14,14 @@ namespace IxsaTix
         public override void Update(GameTime gameTime)
         {
             // Any player may press start; the player who did becomes
-            // SharedGlobals.ActivePlayerIndex before the event fires.
-            if (SharedGlobals.IM.IsMenuSelect(null, out SharedGlobals.ActivePlayerIndex))
+            // SharedGlobals.ActivePlayerIndex before the event fires. The index is only valid on a
+            // press, so idle frames leave ActivePlayerIndex alone.
+            PlayerIndex pressingPlayer;
+            if (SharedGlobals.IM.IsMenuSelect(null, out pressingPlayer))
+            {
+                SharedGlobals.ActivePlayerIndex = pressingPlayer;
                 OnPressStart(this);
+            }
         }
 
         public override void Draw(GameTime gameTime)

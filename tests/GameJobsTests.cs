@@ -27,15 +27,6 @@ namespace Tests
             Globals.GameplayScreen.PlayerExplosion = new Explosion();
             return Globals.GameplayScreen;
         }
-
-        public bool Exiting()
-        {
-            object platform = typeof(Game).GetField("Platform", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Game);
-            var field = platform.GetType().GetField("_isExiting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            bool exiting = (int)field.GetValue(platform) > 0;
-            field.SetValue(platform, 0);
-            return exiting;
-        }
     }
 
     [CollectionDefinition("Hoverboard")]

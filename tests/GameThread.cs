@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -8,8 +9,10 @@ using IxsaTix;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Tests.LibraryFirst", "Tests")]
 
 namespace Tests
 {
@@ -17,6 +20,18 @@ namespace Tests
     /// Runs one game on a thread of its own, a frame at a time, as its window's GL context needs.
     /// Keys reach it through MonoGame's own keyboard state, so InputState reads them as a player's.
     /// </summary>
+    /// <summary>
+    /// Sound plays only in the first game of a process (MonoGame does not bring OpenAL back after a
+    /// game is disposed), so the library's game, which plays sounds, runs first.
+    /// </summary>
+    public class LibraryFirst : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+        {
+            return collections.OrderBy(c => c.DisplayName.Contains("Library") ? 0 : 1);
+        }
+    }
+
     static class UiThread
     {
         // MonoGame takes the first thread that touches it as its UI thread, so every game in this
@@ -93,6 +108,16 @@ namespace Tests
         {
             Frames(1, key);
             Frames(1);
+        }
+
+        /// <summary>Whether the game has asked its platform to quit since the last call.</summary>
+        public bool Exiting()
+        {
+            object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+            var field = platform.GetType().GetField("_isExiting", BindingFlags.NonPublic | BindingFlags.Instance);
+            bool exiting = (int)field.GetValue(platform) > 0;
+            field.SetValue(platform, 0);
+            return exiting;
         }
 
         public void Dispose()

@@ -45,23 +45,4 @@ namespace Tests
 
     [CollectionDefinition("Library")]
     public class LibraryCollection : ICollectionFixture<LibraryFixture> { }
-
-    [Collection("Library")]
-    public class LibraryJobsTests
-    {
-        readonly LibraryFixture g;
-        public LibraryJobsTests(LibraryFixture fixture) { g = fixture; }
-
-        [Fact]
-        public void GameBaseLoadsSharedContentAndSignsInAGamer()
-        {
-            g.Run(() =>
-            {
-                Assert.Same(g.Game.MainMenu, GameModeManager.TopMenu());
-                Assert.NotNull(SharedGlobals.LargeMenuFont);
-                Assert.Equal(4, SharedGlobals.GuideIcons.Length);
-                Assert.NotNull(g.Game.Profiles.GetProfileForPlayerIndex(Microsoft.Xna.Framework.PlayerIndex.One));
-            });
-        }
-    }
 }

@@ -41,6 +41,13 @@ namespace Tests
                 GameModeManager.PopMenu();
             return new ExampleGame();
         }) { }
+
+        /// <summary>Back to the example's main menu (game thread only).</summary>
+        public void Home()
+        {
+            GameModeManager.PopToMenu(Game.MainMenu);
+            Frames(1);
+        }
     }
 
     [CollectionDefinition("Library")]

@@ -81,19 +81,13 @@ namespace Tests
         readonly LibraryFixture g;
         public LibraryJobsTests(LibraryFixture fixture) { g = fixture; }
 
-        void Home()
-        {
-            GameModeManager.PopToMenu(g.Game.MainMenu);
-            g.Frames(1);
-        }
-
         [Fact]
         public void GameBaseLoadsSharedContentPushesTheCallersScreenAndQuitsOnRequest()
         {
             g.Run(() =>
             {
                 Assert.IsType<LoadingScreen>(g.FirstScreen);
-                Home();
+                g.Home();
                 Assert.Same(g.Game.MainMenu, GameModeManager.TopMenu());
                 Assert.Equal(1280, g.Game.GraphicsDevice.PresentationParameters.BackBufferWidth);
                 Assert.NotNull(SharedGlobals.Silence);
@@ -116,7 +110,7 @@ namespace Tests
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 Probe a = new Probe(), b = new Probe();
                 GameModeManager.PushMenu(a);
                 GameModeManager.PushMenu(b);
@@ -137,7 +131,7 @@ namespace Tests
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 var sounds = new SoundProbe();
                 MenuEventManager.Handler = sounds;
                 try
@@ -169,7 +163,7 @@ namespace Tests
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 g.Press(Keys.Down);
                 g.Press(Keys.Enter);
                 var box = g.Game.QuitBox;
@@ -189,7 +183,7 @@ namespace Tests
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 bool done = false;
                 var notify = new FullScreenTimedNotify("Get [Red]ready[/Red]!", 0.5f, m => done = true);
                 GameModeManager.PushMenu(notify);
@@ -208,7 +202,7 @@ namespace Tests
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 var operation = new TaskCompletionSource<int>();
                 GameMode completed = null;
                 var wait = new AnimatedWaitDialog(operation.Task, "Working...") { OnOperationCompleted = m => completed = m };
@@ -228,7 +222,7 @@ namespace Tests
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 GameMode completed = null;
                 var choose = new ChooseStorageDeviceScreen(PlayerIndex.One, m => completed = m);
                 GameModeManager.PushMenu(choose);
@@ -244,7 +238,7 @@ namespace Tests
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 TextReader stdin = Console.In;
                 Console.SetIn(new StringReader("Canyon Run\n"));
                 try
@@ -270,7 +264,7 @@ namespace Tests
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 GameMode started = null;
                 var title = new TitleScreenThingy(SharedGlobals.GuideIcons[0], m => started = m);
                 GameModeManager.PushMenu(title);
@@ -289,7 +283,7 @@ namespace Tests
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 g.Frames(1, Keys.A);
                 Assert.True(SharedGlobals.IM.IsNewKeyPress(Keys.A));
                 Assert.True(SharedGlobals.IM.IsKeyDown(Keys.A, PlayerIndex.One));

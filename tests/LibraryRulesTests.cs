@@ -163,18 +163,12 @@ namespace Tests
         readonly LibraryFixture g;
         public LibraryRulesTests(LibraryFixture fixture) { g = fixture; }
 
-        void Home()
-        {
-            GameModeManager.PopToMenu(g.Game.MainMenu);
-            g.Frames(1);
-        }
-
         [Fact]
         public void OnlyTheTopScreenUpdatesAndDrawingStartsAtTheTopmostExclusiveScreen()
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 Probe a = new Probe(), b = new Probe(), c = new Probe { Exclusive = false };
                 GameModeManager.PushMenu(a);
                 GameModeManager.PushMenu(b);
@@ -195,7 +189,7 @@ namespace Tests
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 var changes = new List<int>();
                 var menu = new MenuScreen("VALUES");
                 var number = new UpdateIntegerMenuItem(5, 0, 10, 3, mi => changes.Add(((UpdateIntegerMenuItem)mi).Value));
@@ -244,7 +238,7 @@ namespace Tests
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 bool cancelled = false;
                 var box = new MessageBoxScreen(type, "Sure?") { OnMessageCancelled = m => cancelled = true };
                 Assert.Equal("Sure?[DefaultColor][BREAK]" + prompt, Library.MessageOf(box));
@@ -407,7 +401,7 @@ namespace Tests
         {
             g.Run(() =>
             {
-                Home();
+                g.Home();
                 TextReader stdin = Console.In;
                 var typed = new AnonymousPipeReader();
                 Console.SetIn(typed);

@@ -46,6 +46,12 @@ namespace Tests
 
     public class GameThread<TGame> : IDisposable where TGame : Game
     {
+        // MonoGame internals the harness reaches: its keyboard state, the run loop's hand-over of
+        // other threads' graphics work, and the platform that says whether the game is active.
+        static readonly MethodInfo setKeys = typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
+        static readonly MethodInfo runQueued = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
+        static readonly FieldInfo platformField = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance);
+
         public TGame Game;
         public GameMode FirstScreen;
 
@@ -58,7 +64,7 @@ namespace Tests
                 FirstScreen = GameModeManager.TopMenu();
                 // Under Xvfb no window manager gives the window focus; menus read input only while
                 // the game is active.
-                object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+                object platform = platformField.GetValue(Game);
                 platform.GetType().GetProperty("IsActive").SetValue(platform, true);
                 Frames(1);
                 for (int i = 0; i < 500 && GameModeManager.TopMenu() is LoadingScreen; i++)
@@ -85,11 +91,11 @@ namespace Tests
         /// <summary>Runs n frames with these keys held (game thread only).</summary>
         public void Frames(int n, params Keys[] held)
         {
-            typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new List<Keys>(held) });
+            setKeys.Invoke(null, new object[] { new List<Keys>(held) });
             for (int i = 0; i < n; i++)
             {
                 // The platform's run loop hands the loading thread's graphics work to this thread.
-                typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                runQueued.Invoke(null, null);
                 Game.RunOneFrame();
             }
         }
@@ -113,7 +119,7 @@ namespace Tests
         /// <summary>Whether the game has asked its platform to quit since the last call.</summary>
         public bool Exiting()
         {
-            object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+            object platform = platformField.GetValue(Game);
             var field = platform.GetType().GetField("_isExiting", BindingFlags.NonPublic | BindingFlags.Instance);
             bool exiting = (int)field.GetValue(platform) > 0;
             field.SetValue(platform, 0);

@@ -199,6 +199,8 @@ namespace Tests
                 bool? enabled = null;
                 var toggle = new UpdateBooleanMenuItem("Sound", true, mi => enabled = ((UpdateBooleanMenuItem)mi).Value == 1);
                 Assert.True(enabled);
+                Assert.Equal("a", choice.Text);
+                Assert.Equal("Sound: Enabled", toggle.Text);
                 menu.Menu.MenuItems.Insert(0, number);
                 menu.Menu.Add(choice);
                 menu.Menu.Add(toggle);
@@ -213,13 +215,17 @@ namespace Tests
                 Assert.Same(choice, menu.Menu.MenuItems[menu.Menu.MenuItemIndex]);
                 g.Press(Keys.Left);
                 Assert.Equal(2, choice.Value);
+                Assert.Equal("c", choice.Text);
                 g.Press(Keys.Right);
                 Assert.Equal(0, choice.Value);
+                Assert.Equal("a", choice.Text);
                 g.Press(Keys.Enter);
                 Assert.Equal(1, choice.Value);
+                Assert.Equal("b", choice.Text);
                 g.Press(Keys.Down);
                 g.Press(Keys.Enter);
                 Assert.False(enabled);
+                Assert.Equal("Sound: Disabled", toggle.Text);
                 g.Press(Keys.Down);
                 Assert.Same(toggle, menu.Menu.MenuItems[menu.Menu.MenuItemIndex]);
                 g.Press(Keys.Up);

@@ -168,6 +168,7 @@ namespace IxsaTix
             OnValueChanged = ChangeHandler;
             MyEnumerations = values;
             MyValue = defaultIndex;
+            Text = values[MyValue];
         }
         public UpdateEnumerationMenuItem(List<string> values, int defaultIndex, MenuItemEvent ChangeHandler)
         {
@@ -188,6 +189,7 @@ namespace IxsaTix
                 {
                     MyValue--;
                 }
+                Text = MyEnumerations[MyValue];
 
                 if (OnValueChanged != null)
                 {
@@ -197,6 +199,7 @@ namespace IxsaTix
             else if (SharedGlobals.IM.IsMenuRight() || SharedGlobals.IM.IsMenuSelect())
             {
                 MyValue = (MyValue + 1) % MyEnumerations.Count;
+                Text = MyEnumerations[MyValue];
 
                 if (OnValueChanged != null)
                 {

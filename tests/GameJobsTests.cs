@@ -135,12 +135,25 @@ namespace Tests
             g.Run(() =>
             {
                 var play = g.Play();
+                play.Progress = 5000;
                 play.DistanceToNextBuilding = 0;
                 play.DistanceToNextRocket = 0;
                 g.Frames(1);
-                Assert.NotEmpty(play.Buildings);
-                Assert.All(play.Buildings, b => Assert.True(b.Position.X > play.Progress + 400));
+                // Spawned 500 units ahead of the board, then moved once: blocks by the scroll,
+                // rockets at 2 units per ms.
+                float dd = 0.5f * (float)Frame.ElapsedGameTime.TotalMilliseconds;
+                float first = play.Buildings.Min(b => b.Position.X);
+                Assert.Equal(500 - dd, first, 2);
+                int w = (int)Math.Round((play.Buildings.Max(b => b.Position.X) - first) / 64) + 1;
+                float px = play.Progress + 500;
+                Assert.Equal(Globals.Terrain.MinHeight(px, px + (w + 1) * 64), play.Buildings.Min(b => b.Position.Y), 1);
                 Assert.Equal(2, play.Rockets.Count);
+                Assert.All(play.Rockets, r =>
+                {
+                    float ahead = r.Position.X + 4 * dd;
+                    Assert.InRange(ahead, 500, 600);
+                    Assert.InRange(r.Position.Y - Globals.Terrain.MinHeight(play.Progress + ahead, play.Progress + ahead + 64), 400, 799.01);
+                });
                 g.Press(Keys.D6);
                 Assert.Equal(2, play.Lives);
                 Assert.True(play.PlayerDormant);

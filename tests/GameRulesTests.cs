@@ -214,10 +214,19 @@ namespace Tests
                 Assert.Equal(1, play.Lives);
                 Assert.DoesNotContain(rocket, play.Rockets);
 
-                var low = new RocketEnemy { Position = new Vector2(300, 0) };
+                // Well into a run, the terrain under a rocket is the terrain at its X plus Progress;
+                // with this seed it lies far below the terrain near the start.
+                Globals.Terrain = new Terrain(42);
+                play.Progress = 6000;
+                float x = play.Progress + 300 - 4 * dd;
+                float ground = Globals.Terrain.MinHeight(x - 64, x + 64);
+                var low = new RocketEnemy { Position = new Vector2(300, ground + 16) };
+                var high = new RocketEnemy { Position = new Vector2(300, ground + 150) };
                 play.Rockets.Add(low);
+                play.Rockets.Add(high);
                 play.UpdateRockets(Frame);
                 Assert.Equal(Color.Gray, low.Explosion.Color);
+                Assert.Null(high.Explosion);
                 Assert.Equal(1, play.Lives);
             });
         }

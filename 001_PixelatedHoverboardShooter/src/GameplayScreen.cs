@@ -255,7 +255,7 @@ namespace PixelatedHoverboardShooter
                     for (int y = 0; y < h; ++y)
                     {
                         var tb = new TargetBlock();
-                        tb.Position = new Vector2(px + x * 64, py + y * 64);
+                        tb.Position = new Vector2(px - Progress + x * 64, py + y * 64);
                         Buildings.Add(tb);
                     }
                 }
@@ -267,8 +267,8 @@ namespace PixelatedHoverboardShooter
             KillDebug = false;
             foreach (var b in Buildings)
             {
-                // Block X starts as an absolute world position and is moved left by the scroll
-                // each frame; the 500-unit offset is on purpose.
+                // Block X is screen-relative, like the board's, and is moved left by the scroll
+                // each frame.
                 b.Position.X -= dd;
                 if (b.Position.X < -500)
                 {
@@ -458,7 +458,7 @@ namespace PixelatedHoverboardShooter
                     float py = Globals.Terrain.MinHeight(px, px + 64);
                     py += 400 + Globals.Rng.Next(400);
                     var rocket = new RocketEnemy();
-                    rocket.Position = new Vector2(px, py);
+                    rocket.Position = new Vector2(px - Progress, py);
                     Rockets.Add(rocket);
                 }
                 // The gap to the next wave is 0 to 499 units.
@@ -507,7 +507,7 @@ namespace PixelatedHoverboardShooter
                         }
                     }
                     // A rocket that touches the terrain explodes grey and gives no score.
-                    if (rocketColliders.Any(c => c.Center.Y - c.Radius < Globals.Terrain.MinHeight(c.Center.X - c.Radius, c.Center.X + c.Radius)))
+                    if (rocketColliders.Any(c => c.Center.Y - c.Radius < Globals.Terrain.MinHeight(Progress + c.Center.X - c.Radius, Progress + c.Center.X + c.Radius)))
                     {
                         rocket.Explosion = AddExplosion(rocket.Position, Color.Gray, 128);
                     }

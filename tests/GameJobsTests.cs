@@ -90,6 +90,8 @@ namespace Tests
             g.Run(() =>
             {
                 var play = g.Play();
+                // Fixed terrain: a steep climb at the start would hold the board on the ground.
+                Globals.Terrain = new Terrain(42);
                 g.Frames(20, Keys.LeftShift);
                 Assert.True(Globals.PlayerPosition > Globals.Terrain.Height(play.Progress) + 100);
                 g.Frames(1);

@@ -17,10 +17,6 @@ using Xunit.Abstractions;
 namespace Tests
 {
     /// <summary>
-    /// Runs one game on a thread of its own, a frame at a time, as its window's GL context needs.
-    /// Keys reach it through MonoGame's own keyboard state, so InputState reads them as a player's.
-    /// </summary>
-    /// <summary>
     /// Sound plays only in the first game of a process (MonoGame does not bring OpenAL back after a
     /// game is disposed), so the library's game, which plays sounds, runs first.
     /// </summary>
@@ -44,6 +40,10 @@ namespace Tests
         }
     }
 
+    /// <summary>
+    /// Runs one game on a thread of its own, a frame at a time, as its window's GL context needs.
+    /// Keys reach it through MonoGame's own keyboard state, so InputState reads them as a player's.
+    /// </summary>
     public class GameThread<TGame> : IDisposable where TGame : Game
     {
         // MonoGame internals the harness reaches: its keyboard state, the run loop's hand-over of

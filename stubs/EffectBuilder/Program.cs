@@ -91,6 +91,7 @@ static class Program
         var w = new BinaryWriter(stream);
         // Each value parameter is a constant buffer of its own, named after it.
         var buffers = parameters.Where(p => p.Class != 3).ToList();
+        var textures = parameters.Where(p => p.Class == 3).ToList();
         w.Write(buffers.Count);
         foreach (var p in buffers)
         {
@@ -115,7 +116,6 @@ static class Program
             w.Write(code.Length);
             w.Write(code);
 
-            var textures = parameters.Where(p => p.Class == 3).ToList();
             var sampled = textures.Where(p => Regex.IsMatch(glsl, @"uniform\s+sampler2D\s+" + p.Name + @"\s*;")).ToList();
             w.Write((byte)sampled.Count);
             foreach (var p in sampled)

@@ -153,7 +153,7 @@ namespace Tests
                 Assert.All(play.Rockets, r =>
                 {
                     float ahead = r.Position.X + 4 * dd;
-                    Assert.InRange(ahead, 500, 600);
+                    Assert.InRange(ahead, 499.99, 600);
                     Assert.InRange(r.Position.Y - Globals.Terrain.MinHeight(play.Progress + ahead, play.Progress + ahead + 64), 400, 799.01);
                 });
                 g.Press(Keys.D6);

@@ -96,6 +96,9 @@ namespace Tests
             {
                 // The platform's run loop hands the loading thread's graphics work to this thread.
                 runQueued.Invoke(null, null);
+                // A slow frame (a cold JIT, a busy machine) would make the fixed step catch up with
+                // several updates; starting the clock afresh keeps it at one update a frame.
+                Game.ResetElapsedTime();
                 Game.RunOneFrame();
             }
         }

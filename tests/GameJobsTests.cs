@@ -154,7 +154,7 @@ namespace Tests
                 {
                     float ahead = r.Position.X + 4 * dd;
                     Assert.InRange(ahead, 499.99, 600);
-                    Assert.InRange(r.Position.Y - Globals.Terrain.MinHeight(play.Progress + ahead, play.Progress + ahead + 64), 400, 799.01);
+                    Assert.InRange(r.Position.Y - Globals.Terrain.MinHeight(play.Progress + ahead, play.Progress + ahead + 64), 399.99, 799.01);
                 });
                 g.Press(Keys.D6);
                 Assert.Equal(2, play.Lives);

@@ -35,7 +35,7 @@ namespace PixelatedHoverboardShooter
         /// </summary>
         protected override void Draw(GameTime gameTime)
         {
-            if (!(GameModeManager.TopMenu() is TitleScreen || GameModeManager.TopMenu() is LoadingScreen))
+            if (!(GameModeManager.TopMenu() is TitleScreen or LoadingScreen))
             {
                 GraphicsDevice.SetRenderTarget(renderTarget);
                 base.Draw(gameTime);

@@ -376,6 +376,14 @@ namespace Tests
                 Assert.Equal(0, ran);
                 SharedGlobals.Dispatcher.Update(Library.Seconds(0.06));
                 Assert.Equal(1, ran);
+                // An action that invokes itself again runs once per update.
+                Action<Game> again = null;
+                again = game => { if (++ran < 3) SharedGlobals.Dispatcher.Invoke(again); };
+                SharedGlobals.Dispatcher.Invoke(again);
+                SharedGlobals.Dispatcher.Update(Library.Seconds(0.016));
+                Assert.Equal(2, ran);
+                SharedGlobals.Dispatcher.Update(Library.Seconds(0.016));
+                Assert.Equal(3, ran);
             });
         }
 

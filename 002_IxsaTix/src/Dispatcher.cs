@@ -42,18 +42,15 @@ namespace IxsaTix {
 		public override void Update( GameTime gameTime ) {
 			float elapsedMilliseconds = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
 
-			for( int i = 0; i < m_events.Count; i++ ) {
-				ActionEntry action = m_events[i];
+			// Walks a copy, so an entry that an action adds by calling Invoke waits for the next
+			// update instead of running again in this one.
+			foreach( ActionEntry action in m_events.ToArray() ) {
 				action.TimeLeft -= elapsedMilliseconds;
 
 				if( action.TimeLeft <= 0.0f ) {
-					// The action runs before its entry is removed; an action that calls Invoke
-					// inserts into this list while the loop is walking it.
 					action.Action.Invoke( this.Game );
 
-					m_events.RemoveAt( i );
-					// Steps back so the entry shifted into slot i is not skipped.
-					i--;
+					m_events.Remove( action );
 				}
 			}
 		}

@@ -304,6 +304,9 @@ namespace Tests
                 var pixels = Library.Render(() => text.DrawBoxed(0, 0, 1280, 720));
                 Assert.Contains(pixels, c => c.G > 200 && c.R < 60 && c.B < 60);
                 Assert.Contains(pixels, c => c.R > 200 && c.G > 200 && c.B > 200);
+                // An unknown tag stays as text, and the tags after it still apply.
+                var unknown = new PrettyString("[Nope] [Lime]green");
+                Assert.Contains(Library.Render(() => unknown.DrawBoxed(0, 0, 1280, 720)), c => c.G > 200 && c.R < 60 && c.B < 60);
             });
         }
 

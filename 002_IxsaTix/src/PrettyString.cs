@@ -375,6 +375,8 @@ namespace IxsaTix
             ResetContext();
 
             int curStart = 0;
+            // Where the search for the next '[' starts; an unknown tag is passed over as text.
+            int scanFrom = 0;
             int textLen = MyBaseText.Length;
 
             while (curStart < textLen)
@@ -383,8 +385,8 @@ namespace IxsaTix
                 int tagEnd = -1;
                 Command com = null;
 
-                // Consume starting from curStart.
-                tagStart = MyBaseText.IndexOf('[', curStart);
+                // Look for the next tag from scanFrom.
+                tagStart = MyBaseText.IndexOf('[', scanFrom);
 
                 if (tagStart != -1)
                 {
@@ -409,6 +411,11 @@ namespace IxsaTix
                     com.Apply(this);
                     // Parsing continues just past the ']' of the tag.
                     curStart = tagEnd + 1;
+                    scanFrom = curStart;
+                }
+                else if (tagStart != -1)
+                {
+                    scanFrom = tagStart + 1;
                 }
                 else
                 {

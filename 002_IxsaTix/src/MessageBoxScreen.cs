@@ -88,9 +88,8 @@ namespace IxsaTix
                 }
             }
 
-            // This check is not an else branch, so if select and cancel both register in one
-            // frame, PopMenu and both handlers run.
-            if (CanCancel && SharedGlobals.IM.IsMenuCancel(SharedGlobals.ActivePlayerIndex))
+            // If select and cancel both register in one frame, only the accept path runs.
+            else if (CanCancel && SharedGlobals.IM.IsMenuCancel(SharedGlobals.ActivePlayerIndex))
             {
                 GameModeManager.PopMenu();
 

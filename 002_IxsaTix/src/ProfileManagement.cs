@@ -61,8 +61,8 @@ namespace IxsaTix
                 // can see a null Profile.
                 SignedInGamerInfo slot = new SignedInGamerInfo();
                 slot.Gamer = e.Gamer;
-                e.Gamer.BeginGetProfile(new AsyncCallback(OnGamerProfileGot), slot);
                 SignedInGamerProfiles.Add(slot);
+                e.Gamer.BeginGetProfile(new AsyncCallback(OnGamerProfileGot), slot);
             }
             catch (Exception)
             {

@@ -301,12 +301,13 @@ namespace Tests
             g.Run(() =>
             {
                 var text = new PrettyString("plain [Lime]green[/Lime] plain");
+                Predicate<Color> lime = c => c.G > 200 && c.R < 60 && c.B < 60;
                 var pixels = Library.Render(() => text.DrawBoxed(0, 0, 1280, 720));
-                Assert.Contains(pixels, c => c.G > 200 && c.R < 60 && c.B < 60);
+                Assert.Contains(pixels, lime);
                 Assert.Contains(pixels, c => c.R > 200 && c.G > 200 && c.B > 200);
                 // An unknown tag stays as text, and the tags after it still apply.
                 var unknown = new PrettyString("[Nope] [Lime]green");
-                Assert.Contains(Library.Render(() => unknown.DrawBoxed(0, 0, 1280, 720)), c => c.G > 200 && c.R < 60 && c.B < 60);
+                Assert.Contains(Library.Render(() => unknown.DrawBoxed(0, 0, 1280, 720)), lime);
             });
         }
 

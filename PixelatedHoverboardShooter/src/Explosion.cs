@@ -62,7 +62,7 @@ namespace PixelatedHoverboardShooter
             // A quad of side 2 * DesiredRadius centred on Position, shifted right by 400 and with
             // Y flipped. For example, Position (0,100), DesiredRadius 64 and Height 600 give the
             // rectangle (336, 436, 128, 128).
-            rect.X = (int)(Position.X + 400 - DesiredRadius);
+            rect.X = (int)(Position.X + Globals.CameraOffset - DesiredRadius);
             rect.Y = (int)(Globals.Height - (Position.Y + DesiredRadius));
             rect.Width = (int)(DesiredRadius * 2);
             rect.Height = (int)(DesiredRadius * 2);

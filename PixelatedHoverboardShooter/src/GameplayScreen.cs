@@ -90,7 +90,7 @@ namespace PixelatedHoverboardShooter
                 // The sprite toggles visibility every 0.125 s while invincible.
                 if (FlashTimer < 0)
                 {
-                    FlashTimer = 0.125f;
+                    FlashTimer = Globals.FlashInterval;
                     FlashState = !FlashState;
                 }
 
@@ -105,7 +105,7 @@ namespace PixelatedHoverboardShooter
 
             // The world scrolls 0.5 units per millisecond; buildings and rocket spawning use the
             // same rate.
-            Progress += 0.5f * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+            Progress += Globals.ScrollSpeed * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
             // Terrain slope is taken over 100 units around the player; the sign is flipped because
             // PlayerRotation is clockwise on screen.
             float slope = (float)Math.Atan2(Globals.Terrain.Height(Progress - 50) - Globals.Terrain.Height(Progress + 50), 100);
@@ -116,8 +116,8 @@ namespace PixelatedHoverboardShooter
             // as floor; this lets the player land on buildings without snapping up onto them from
             // the side.
             var buildingHeights = (from b in Buildings where Math.Abs(b.Position.X) < 50 
-                                   where b.Position.Y + 64 < Globals.PlayerPosition + 32
-                                   select b.Position.Y + 64);
+                                   where b.Position.Y + TargetBlock.Height < Globals.PlayerPosition + 32
+                                   select b.Position.Y + TargetBlock.Height);
             if (buildingHeights.Any())
             {
                 h = (float)Math.Max(h, buildingHeights.Max());
@@ -240,7 +240,7 @@ namespace PixelatedHoverboardShooter
 
         public void UpdateBuildings(GameTime gameTime)
         {
-            float dd = 0.5f * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+            float dd = Globals.ScrollSpeed * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
             DistanceToNextBuilding -= dd;
             if (DistanceToNextBuilding < 0)
             {
@@ -249,13 +249,13 @@ namespace PixelatedHoverboardShooter
                 int w = Globals.Rng.Next(4) + 1;
                 int h = Globals.Rng.Next(6) + 1;
                 float px = Progress + 500;
-                float py = Globals.Terrain.MinHeight(px, px + ((w + 1) * 64));
+                float py = Globals.Terrain.MinHeight(px, px + ((w + 1) * TargetBlock.Width));
                 for (int x = 0; x < w; ++x)
                 {
                     for (int y = 0; y < h; ++y)
                     {
                         var tb = new TargetBlock();
-                        tb.Position = new Vector2(px - Progress + x * 64, py + y * 64);
+                        tb.Position = new Vector2(px - Progress + x * TargetBlock.Width, py + y * TargetBlock.Height);
                         Buildings.Add(tb);
                     }
                 }
@@ -346,7 +346,7 @@ namespace PixelatedHoverboardShooter
             {
                 // World Y points up, so it is flipped to screen Y; X = 0 is the player column at
                 // screen x 400.
-                var p = new Vector2(400 + t.Position.X, Globals.Height - t.Position.Y);
+                var p = new Vector2(Globals.CameraOffset + t.Position.X, Globals.Height - t.Position.Y);
                 Globals.SpriteBatch.Draw(Globals.TargetBlock, p, null, (t == KillBlock) ? Color.Black : Color.White, 0, targetOrigin, 1, SpriteEffects.None, 0);
             }
             Globals.SpriteBatch.End();
@@ -377,7 +377,7 @@ namespace PixelatedHoverboardShooter
             Globals.SpriteBatch.Begin();
             if (!PlayerDormant && FlashState)
             {
-                Globals.SpriteBatch.Draw(Globals.PlayerSprite, new Vector2(400, Globals.Height - Globals.PlayerPosition), null, Color.White, Globals.PlayerRotation,
+                Globals.SpriteBatch.Draw(Globals.PlayerSprite, new Vector2(Globals.CameraOffset, Globals.Height - Globals.PlayerPosition), null, Color.White, Globals.PlayerRotation,
                     new Vector2(Globals.PlayerSprite.Width / 2f, Globals.PlayerSprite.Height / 2f), 1, SpriteEffects.None, 0);
             }
             Vector2 rocketOrigin = new Vector2(Globals.TargetRocket.Width / 2, Globals.TargetRocket.Height / 2);
@@ -385,7 +385,7 @@ namespace PixelatedHoverboardShooter
             {
                 if (rocket.Explosion == null || rocket.Explosion.State == ExplosionState.Dormant)
                 {
-                    var p = new Vector2(400 + rocket.Position.X, Globals.Height - rocket.Position.Y);
+                    var p = new Vector2(Globals.CameraOffset + rocket.Position.X, Globals.Height - rocket.Position.Y);
                     Globals.SpriteBatch.Draw(Globals.TargetRocket, p, null, Color.White, 0, rocketOrigin, 1, SpriteEffects.None, 0);
                 }
             }
@@ -393,7 +393,7 @@ namespace PixelatedHoverboardShooter
             foreach (var bullet in FriendlyBullets)
             {
                 Vector2 bulletOrigin = new Vector2(bullet.Texture.Width / 2, bullet.Texture.Height / 2);
-                var p = new Vector2(400 + bullet.Position.X, Globals.Height - bullet.Position.Y);
+                var p = new Vector2(Globals.CameraOffset + bullet.Position.X, Globals.Height - bullet.Position.Y);
                 Globals.SpriteBatch.Draw(Globals.PlayerBullet, p, null, Color.White, 0, bulletOrigin, 1, SpriteEffects.None, 0);
             }
             Globals.SpriteBatch.End();
@@ -423,9 +423,9 @@ namespace PixelatedHoverboardShooter
             PlayerExplosion.InnerSpeed = 0.025f;
             PlayerExplosion.Start();
             // Gives 3 seconds of invincibility after each death, during which the sprite flashes.
-            InvincibilityTimer = 3;
+            InvincibilityTimer = Globals.InvincibilityLength;
             FlashState = true;
-            FlashTimer = 0.125f;
+            FlashTimer = Globals.FlashInterval;
             // Lives reaching 0 makes PlayerDormant true for good, which freezes play until a new
             // game starts.
             Lives--;
@@ -441,7 +441,7 @@ namespace PixelatedHoverboardShooter
 
         public void UpdateRockets(GameTime gameTime)
         {
-            float dd = 0.5f * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+            float dd = Globals.ScrollSpeed * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
             DistanceToNextRocket -= dd;
             Circle playerCircle = new Circle();
             playerCircle.Center = new Vector2(0, Globals.PlayerPosition);
@@ -472,7 +472,7 @@ namespace PixelatedHoverboardShooter
                 if (rocket.Explosion != null)
                     rocket.Position.X -= dd;
                 else
-                    rocket.Position.X -= 2 * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+                    rocket.Position.X -= Globals.RocketSpeed * (float)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (rocket.Position.X < -500)
                     remove.Add(rocket);
                 else
@@ -484,7 +484,7 @@ namespace PixelatedHoverboardShooter
                     {
                         Circle rocketCircle = new Circle();
                         rocketCircle.Center = rocket.Position;
-                        rocketCircle.Center.X += i * 128f/4;
+                        rocketCircle.Center.X += i * RocketEnemy.Width / 4;
                         rocketCircle.Radius = 32;
                         rocketColliders.Add(rocketCircle);
                     }

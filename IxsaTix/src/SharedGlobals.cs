@@ -107,7 +107,7 @@ namespace IxsaTix
         {
             PresentationParameters pp = Game.graphics.GraphicsDevice.PresentationParameters;
             float actualAspectRatio = (float)pp.BackBufferWidth / (float)pp.BackBufferHeight;
-            float logicalAspectRatio = (float)gameplayLogicalWindowSize.X / (float)gameplayLogicalWindowSize.Y;
+            float logicalAspectRatio = gameplayLogicalWindowSize.X / gameplayLogicalWindowSize.Y;
             // A narrower or equal back buffer gets bars top and bottom: at 1280x1024 the height is
             // 720 and each bar is 152.
             if (actualAspectRatio <= logicalAspectRatio)

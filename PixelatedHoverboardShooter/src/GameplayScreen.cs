@@ -120,7 +120,7 @@ namespace PixelatedHoverboardShooter
                                    select b.Position.Y + TargetBlock.Height);
             if (buildingHeights.Any())
             {
-                h = (float)Math.Max(h, buildingHeights.Max());
+                h = Math.Max(h, buildingHeights.Max());
                 slope = 0;
             }
 
@@ -128,7 +128,7 @@ namespace PixelatedHoverboardShooter
             {
                 // Thrust fades with height above the floor: 8 at the floor, 4 at 100 above, 0 at
                 // 200 and above, so 200 is the hover ceiling.
-                PlayerVel = (float)Math.Max(0, 8 * (1 - ((Globals.PlayerPosition - h)/200)));
+                PlayerVel = Math.Max(0, 8 * (1 - ((Globals.PlayerPosition - h)/200)));
                 if (Globals.PlayerRotation > 0)
                 {
                     playerRotation = 0;
@@ -150,7 +150,7 @@ namespace PixelatedHoverboardShooter
             PlayerVel--;
 
             Globals.PlayerPosition += PlayerVel;
-            Globals.PlayerPosition = (float)Math.Max(Globals.PlayerPosition, h);
+            Globals.PlayerPosition = Math.Max(Globals.PlayerPosition, h);
             // On landing, the fall stops and the board eases quickly towards the ground slope.
             if (Globals.PlayerPosition == h && PlayerVel < 0)
             {

@@ -19,7 +19,7 @@ namespace PixelatedHoverboardShooter
         /// <summary>
         /// Half of an 800-pixel-wide view, so the player sits mid-screen.
         /// </summary>
-        public const float CameraOffset = (float)(800 / 2);
+        public const float CameraOffset = 800 / 2;
 
         public static HoverboardGame Game;
 
@@ -62,7 +62,7 @@ namespace PixelatedHoverboardShooter
         /// </summary>
         public static bool Collision(Circle a, Circle b)
         {
-            Vector2 distSqr = (a.Center - b.Center);
+            Vector2 distSqr = a.Center - b.Center;
             float dist = distSqr.Length();
 
             return dist <= a.Radius + b.Radius;

@@ -11,16 +11,13 @@ namespace PixelatedHoverboardShooter
         public Explosion Explosion;
 
         /// <summary>
-        /// Only the last X and Y assignments take effect. The corner is Position, truncated to int,
-        /// and the rectangle is 128 by 64.
+        /// The corner is Position, truncated to int, and the rectangle is 128 by 64.
         /// </summary>
         public Rectangle CollisionRect
         {
             get
             {
                 Rectangle ret = new Rectangle();
-                ret.X = (int)(Position.X - (Height));
-                ret.Y = (int)(Position.Y + (Height));
                 ret.X = (int)(Position.X);
                 ret.Y = (int)(Position.Y);
                 ret.Width = (int)Width;

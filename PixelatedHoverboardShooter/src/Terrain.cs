@@ -40,7 +40,7 @@ namespace PixelatedHoverboardShooter
             while (--i != 0)
             {
                 int k = p[i];
-                int j = (int)(RNG.Next() % B);
+                int j = RNG.Next() % B;
                 p[i] = p[j];
                 p[j] = k;
             }
@@ -101,7 +101,7 @@ namespace PixelatedHoverboardShooter
 
             // Abs keeps heights non-negative. Results are centred on TerrainBase, spread by
             // TerrainHeight.
-            return (float)Math.Abs(result * Globals.TerrainHeight + Globals.TerrainBase);
+            return Math.Abs(result * Globals.TerrainHeight + Globals.TerrainBase);
         }
 
         public VertexPositionTexture[] Vertices(float startingFrom)
@@ -141,7 +141,7 @@ namespace PixelatedHoverboardShooter
 
             while (t <= y)
             {
-                min = (float)Math.Min(Height(t), min);
+                min = Math.Min(Height(t), min);
                 t += interval;
             }
 

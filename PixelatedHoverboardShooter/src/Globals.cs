@@ -62,8 +62,8 @@ namespace PixelatedHoverboardShooter
         /// </summary>
         public static bool Collision(Circle a, Circle b)
         {
-            Vector2 distSqr = a.Center - b.Center;
-            float dist = distSqr.Length();
+            Vector2 offset = a.Center - b.Center;
+            float dist = offset.Length();
 
             return dist <= a.Radius + b.Radius;
         }

@@ -17,7 +17,7 @@ namespace PixelatedHoverboardShooter
         private float[] g1;
         private int[] p;
 
-        private VertexPositionTexture[] vpcs = new VertexPositionTexture[NumSamplingPoints * 2];
+        private VertexPositionTexture[] vertices = new VertexPositionTexture[NumSamplingPoints * 2];
 
         public Terrain(int seed)
         {
@@ -117,16 +117,16 @@ namespace PixelatedHoverboardShooter
                 // Vertices alternate surface and ground (y = 0) at the same x, ready for a
                 // triangle strip. The same array is reused, so each call overwrites the last
                 // result.
-                vpcs[i * 2].Position = new Vector3(i * SamplingInterval, h, 1);
-                vpcs[i * 2].TextureCoordinate.X = h - 5;
-                vpcs[i * 2].TextureCoordinate.Y = h;
+                vertices[i * 2].Position = new Vector3(i * SamplingInterval, h, 1);
+                vertices[i * 2].TextureCoordinate.X = h - 5;
+                vertices[i * 2].TextureCoordinate.Y = h;
 
-                vpcs[i * 2 + 1].Position = new Vector3(i * SamplingInterval, 0, 1);
-                vpcs[i * 2 + 1].TextureCoordinate.X = h - 8;
-                vpcs[i * 2 + 1].TextureCoordinate.Y = 0;
+                vertices[i * 2 + 1].Position = new Vector3(i * SamplingInterval, 0, 1);
+                vertices[i * 2 + 1].TextureCoordinate.X = h - 8;
+                vertices[i * 2 + 1].TextureCoordinate.Y = 0;
             }
 
-            return vpcs;
+            return vertices;
         }
 
         /// <summary>
